@@ -1,6 +1,6 @@
 using DrameMex.Mobile.Models;
 using System.Collections.Generic;
-using TranslationRow = System.KeyValuePair<string, string>;
+using TranslationRow = System.Collections.Generic.KeyValuePair<string, string>;
 
 namespace DrameMex.Mobile.Services
 {

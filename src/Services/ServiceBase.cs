@@ -10,18 +10,19 @@ using System.Text;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Extensions = DrameMex.Mobile.Utilities.Extensions;
 
 namespace DrameMex.Mobile.Services
 {
+    using Extensions = DrameMex.Mobile.Utilities.Extensions;
+
     /// <summary>
     /// Base for API services. All requests share one HttpClient from DependencyService, and every
     /// call rewrites its default headers, so the headers always belong to the most recent call.
     /// </summary>
     public class ServiceBase
     {
-        protected readonly string _linkedInUrl = "https://api.linkedin.com";
-        protected readonly string _apiUrl = "https://backend.example/api/";
+        protected readonly string _linkedInUrl = Environment.GetEnvironmentVariable("DRAMEMEX_LINKEDIN_URL") ?? "https://api.linkedin.com";
+        protected readonly string _apiUrl = Environment.GetEnvironmentVariable("DRAMEMEX_API_URL") ?? "https://backend.example/api/";
         protected readonly HttpClient _httpClient;
 
         /// <summary>
@@ -230,7 +231,7 @@ namespace DrameMex.Mobile.Services
         /// Clears all default headers first so headers from the previous auth type do not carry
         /// over. Device info looks like "Android;Pixel 4;11;0".
         /// </summary>
-        protected void AddHeaders(RequestAuthType authType, string route, ParticipantDto participant)
+        protected void AddHeaders(RequestAuthType authType, string route, ParticipantDto participant = null)
         {
             _httpClient.DefaultRequestHeaders.Clear();
             var deviceInfo = string.Empty;

@@ -2,7 +2,6 @@ using DrameMex.Mobile.Extensions;
 using DrameMex.Mobile.Models.Api;
 using DrameMex.Mobile.Models.Navigation;
 using DrameMex.Mobile.Utilities;
-using DrameMex.Mobile.Views.Modals;
 using DrameMex.Mobile.Views.Pages;
 using System;
 using System.Windows.Input;

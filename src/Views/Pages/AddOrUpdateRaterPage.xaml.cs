@@ -1,5 +1,4 @@
 using DrameMex.Mobile.ViewModels;
-using DrameMex.Mobile.Views.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using MvvmHelpers;
 using Newtonsoft.Json;
 
-using DrameMex.Mobile.ViewModels.Pages;
 
 namespace DrameMex.Mobile.Views.Pages
 {

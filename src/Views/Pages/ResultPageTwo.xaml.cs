@@ -1,4 +1,3 @@
-using DrameMex.Mobile.DtosViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,7 +2,6 @@ using DrameMex.Mobile.ViewModels;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.CommunityToolkit.Extensions;
 
 namespace DrameMex.Mobile.Views.Pages
 {

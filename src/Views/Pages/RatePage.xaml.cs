@@ -1,16 +1,16 @@
+using DrameMex.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace DrameMex.Mobile.Views.Pages
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class DashboardPage : ContentPage
+    public partial class RatePage : ContentPage
     {
-        public DashboardPage()
+        public RatePage()
         {
-            // InitializeComponent loads the XAML-defined layout; must run before accessing named
-            // elements.
             InitializeComponent();
+            BindingContext = new RateViewModel();
         }
     }
 }

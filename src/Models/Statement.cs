@@ -1,0 +1,6 @@
+namespace DrameMex.Mobile.Models
+{
+    public class Statement
+    {
+    }
+}

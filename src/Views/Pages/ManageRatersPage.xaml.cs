@@ -1,0 +1,16 @@
+using DrameMex.Mobile.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DrameMex.Mobile.Views.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ManageRatersPage : ContentPage
+    {
+        public ManageRatersPage()
+        {
+            InitializeComponent();
+            BindingContext = new ManageRatersViewModel();
+        }
+    }
+}
