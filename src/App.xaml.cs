@@ -62,7 +62,7 @@ namespace DrameMex.Mobile
             {
                 // Any exception from parsing the link shows the error pop-up, and the current main
                 // page is kept.
-                var rateData = UrlConverter.PrepareRaterPageData(uri.ToString());
+                var rateData = UrlConverter.PrepareRaterPageData(uri.ToString()) ?? throw new FormatException(uri.ToString());
                 MainPage = new SplashPage(async () => await OnSystemReady(rateData));
             }
             catch

@@ -23,10 +23,12 @@ namespace DrameMex.Mobile.ViewModels
         {
             MessagingCenter.Subscribe<LinkedInLoginCancelledMsg>(this, string.Empty, (msgData) =>
             {
+                Unsubscribe();
                 Application.Current.MainPage = new LogInPage();
             });
             MessagingCenter.Subscribe<LinkedInLoginMsg>(this, string.Empty, (linkedInLoginMsg) =>
             {
+                Unsubscribe();
                 var expTimeSuccess = int.TryParse(linkedInLoginMsg.LinkedInAccessTokenExpTime, out int expTime);
 
                 if (!expTimeSuccess)
@@ -52,6 +54,16 @@ namespace DrameMex.Mobile.ViewModels
 
                 OnLinkedInLoginSuccess(linkedInData);
             });
+        }
+
+        /// <summary>
+        /// Each visit to the LinkedIn page makes a new view model, so the one that handled the
+        /// result stops listening.
+        /// </summary>
+        private void Unsubscribe()
+        {
+            MessagingCenter.Unsubscribe<LinkedInLoginCancelledMsg>(this, string.Empty);
+            MessagingCenter.Unsubscribe<LinkedInLoginMsg>(this, string.Empty);
         }
 
         public void Init(object navData)

@@ -131,7 +131,7 @@ namespace DrameMex.Mobile.Views.Pages
 			var arrowLabel = new Label
 			{
 				Text = "\uF054",
-				FontFamily = (string)Application.Current.Resources["FontAwesomeProSolid"],
+				FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["FontAwesomeProSolid"],
 				FontSize = 30,
 				HorizontalTextAlignment = TextAlignment.End,
 				VerticalOptions = LayoutOptions.Center,
@@ -312,7 +312,7 @@ namespace DrameMex.Mobile.Views.Pages
             var chevron = new Label
             {
                 Text = "\uF054",
-                FontFamily = (string)FindStaticResource("FontAwesomeProSolid"),
+                FontFamily = (string)(OnPlatform<string>)FindStaticResource("FontAwesomeProSolid"),
                 FontSize = 30,
                 HorizontalTextAlignment = TextAlignment.End,
                 VerticalOptions = LayoutOptions.Center,
@@ -471,7 +471,7 @@ namespace DrameMex.Mobile.Views.Pages
                 Margin = new Thickness(10),
                 FontSize = 30,
                 VerticalTextAlignment = TextAlignment.Center,
-                FontFamily = (string)FindStaticResource("FontAwesomeProSolid")
+                FontFamily = (string)(OnPlatform<string>)FindStaticResource("FontAwesomeProSolid")
             };
             Grid.SetColumn(padlock, 2);
             padlock.SetBinding(Label.TextColorProperty, ViewModelBinding("Theme.DashboardItemButtonColor"));
