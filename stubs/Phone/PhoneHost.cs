@@ -80,11 +80,13 @@ namespace DrameMex.Phone
             if (_ui == null) return;
             try
             {
+                // Closed from off the UI thread and waited for: pops queued from the app's own work
+                // would be dropped with it below, leaving its popups on the next app's screen.
+                Task.Run(() => PopupNavigation.Instance.PopAllAsync(false)).Wait();
                 _ui.Invoke(() =>
                 {
                     _choice?.TrySetResult(null);
                     _book = null;
-                    Watch(PopupNavigation.Instance.PopAllAsync(false));
                     _shownPage?.SendDisappearing();
                     _shownMain?.SendDisappearing();
                     typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static)
