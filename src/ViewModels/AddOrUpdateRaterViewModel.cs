@@ -87,8 +87,6 @@ namespace DrameMex.Mobile.ViewModels
             _rater = data.Rater;
             QuestionnaireName = _onGoingPageData.Description;
             RaterEmail = data.Rater.Email;
-            // An empty rater gives a name of a single space here, which is not null or empty and
-            // so passes the name check on send.
             RaterName = $"{data.Rater.FirstName} {data.Rater.LastName}";
             LoadPickers(data.Rater);
         }
@@ -170,7 +168,7 @@ namespace DrameMex.Mobile.ViewModels
         #region SendInivation
         private async void OnSendInvitation(object obj)
         {
-            if (string.IsNullOrEmpty(RaterName))
+            if (string.IsNullOrWhiteSpace(RaterName))
             {
                 MessagingCenter.Send(new ErrorMessage()
                 {

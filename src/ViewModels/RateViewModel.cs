@@ -49,8 +49,8 @@ namespace DrameMex.Mobile.ViewModels
         }
 
         /// <summary>
-        /// Read again only when NextStatementCommand raises a change for it, so the label flips to
-        /// Finish on the step that reaches the last statement.
+        /// Read again when a step raises a change for it, so the label flips to Finish on the step
+        /// that reaches the last statement and back to Next on the step that leaves it.
         /// </summary>
         public string TxtNextOrFinish => IsLastStep ? Translate("Finish") : Translate("Next");
         public string TxtPrevious { get { return Translate("Previous"); } }
@@ -187,6 +187,7 @@ namespace DrameMex.Mobile.ViewModels
                 SetProgress();
                 StatementContext.StageEntered();
                 OnPropertyChanged(nameof(StatementContext));
+                OnPropertyChanged(nameof(TxtNextOrFinish));
             }
         }
 

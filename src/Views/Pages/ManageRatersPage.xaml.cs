@@ -12,5 +12,8 @@ namespace DrameMex.Mobile.Views.Pages
             InitializeComponent();
             BindingContext = new ManageRatersViewModel();
         }
+
+        // The selection is cleared so that the same rater can be tapped again after coming back.
+        private void OnItemTapped(object sender, ItemTappedEventArgs e) => ((ListView)sender).SelectedItem = null;
     }
 }
