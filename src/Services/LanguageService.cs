@@ -25,8 +25,9 @@ namespace DrameMex.Mobile.Services
             //we return the original text
             var location = new StackTrace().GetFrame(2).GetMethod().Name;
 
-            //Log it server side with current location;
-            this.ApiService.CreateTranslation(text, location).ContinueWith(item => App.CurrentUser.Translations.Add(item.Result));
+            //Log it server side with current location; the list is read on the UI thread, so it
+            //is added to there
+            this.ApiService.CreateTranslation(text, location).ContinueWith(item => Device.BeginInvokeOnMainThread(() => App.CurrentUser.Translations.Add(item.Result)));
 
 
             return text;
