@@ -138,10 +138,11 @@ namespace DrameMex.Tests
             session.LogIn();
 
             var screen = Flat(session.Tap("Finished"));
-            Assert.Contains("==== ResultPage ==== Leadership 360 Results Results \\uf7a5 High/Low \\uf7a5 Open text comments", screen);
-            Assert.Contains("Managers Subordinates Colleagues Contacts 1 Communication \\uf078 2 Decision making \\uf078 3 Coaching", screen);
-            foreach (var raterType in new[] { "Subordinates", "Colleagues", "Contacts", "Managers" })
-                Assert.DoesNotContain("!!", session.Tap(raterType));
+            Assert.Contains("==== ResultPage ==== (#FFFFFF) Leadership 360 Results Results \\uf7a5 High/Low \\uf7a5 Open text comments", screen);
+            Assert.Matches(@"Managers Subordinates Colleagues Contacts image screen/\w+\.png 1 Communication \\uf078 2 Decision making \\uf078 3 Coaching", screen);
+            var charts = new[] { "Subordinates", "Colleagues", "Contacts", "Managers" }
+                .Select(raterType => Regex.Match(session.Tap(raterType), @"image (screen/\w+\.png)").Groups[1].Value).ToList();
+            Assert.Equal(4, charts.Where(c => c.Length > 0).Distinct().Count());
 
             screen = Flat(session.Tap("Communication"));
             Assert.Contains("Man Sub Col Cont Me Listens actively to others 4 6 5 5 4 Gives clear instructions 3 2 4 5 4", screen);
@@ -193,7 +194,7 @@ namespace DrameMex.Tests
             Assert.DoesNotContain("Rate yourself", screen);
 
             screen = Flat(session.Tap("Results overview"));
-            Assert.Contains("==== ResultPage ==== Teamwork Results", screen);
+            Assert.Contains("==== ResultPage ==== (#FFFFFF) Teamwork Results", screen);
             Assert.Contains("1 Collaboration \\uf078 2 Reliability", screen);
         }
 

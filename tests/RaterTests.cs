@@ -123,13 +123,13 @@ namespace DrameMex.Tests
         }
 
         [Fact]
-        public void RaterLinkAtStartOpensTheRoundInTheRatersLanguageWithTheTeamsBranding()
+        public void RaterLinkMailedBeforeABackendRestartOpensTheRoundInTheRatersLanguageWithTheTeamsBranding()
         {
             using var session = OngoingRound();
             AddRater(session, "Sven Ek", "sven@example.com", "Colleague", "Swedish");
             session.Menu("Log out");
 
-            var screen = session.Restart(LinkFromOutbox(session));
+            var screen = session.Restart(LinkFromOutbox(session), backend: true);
 
             Assert.Contains("==== RatePage ====", screen);
             Assert.Contains("Lagarbete", screen);

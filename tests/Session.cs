@@ -12,34 +12,45 @@ using Xunit;
 namespace DrameMex.Tests
 {
     /// <summary>
-    /// One run of the app as the README's start command joins it: a fresh backend stand-in, a phone
-    /// with its own data folder, and touch by the text shown on screen.
+    /// One run of the app as the README's start command joins it: a fresh backend stand-in with its
+    /// own state file, a phone with its own data folder, and touch by the text shown on screen.
     /// </summary>
     public sealed class Session : IDisposable
     {
-        private readonly WebApplication _backend;
-        public Store Store { get; }
+        private WebApplication _backend;
+        public Store Store { get; private set; }
         public PhoneHost Phone { get; private set; } = new PhoneHost();
         public string DataFolder { get; } = Directory.CreateTempSubdirectory("dramemex-phone").FullName;
         public string Screen { get; private set; }
 
         public Session(string link = null)
         {
-            _backend = BackendHost.Start();
-            Store = BackendHost.StoreOf(_backend);
-            var address = BackendHost.AddressOf(_backend);
-            Environment.SetEnvironmentVariable("DRAMEMEX_API_URL", address + "/");
-            Environment.SetEnvironmentVariable("DRAMEMEX_LINKEDIN_URL", address);
+            StartBackend();
             Environment.SetEnvironmentVariable("DRAMEMEX_PHONE_DATA", DataFolder);
             Screen = Phone.Start(link);
         }
 
+        private void StartBackend()
+        {
+            _backend = BackendHost.Start(stateFile: Path.Combine(DataFolder, "backend.json"));
+            Store = BackendHost.StoreOf(_backend);
+            var address = BackendHost.AddressOf(_backend);
+            Environment.SetEnvironmentVariable("DRAMEMEX_API_URL", address + "/");
+            Environment.SetEnvironmentVariable("DRAMEMEX_LINKEDIN_URL", address);
+        }
+
         /// <summary>
-        /// Closes the app and starts it again on the same phone and backend.
+        /// Closes the app and starts it again on the same phone, and the same backend or (backend:
+        /// true) a new one on the same state file.
         /// </summary>
-        public string Restart(string link = null)
+        public string Restart(string link = null, bool backend = false)
         {
             Phone.Stop();
+            if (backend)
+            {
+                _backend.StopAsync().GetAwaiter().GetResult();
+                StartBackend();
+            }
             Phone = new PhoneHost();
             return Screen = Phone.Start(link);
         }

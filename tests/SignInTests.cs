@@ -15,7 +15,7 @@ namespace DrameMex.Tests
             Assert.Contains("==== AppTypePage ====", session.Screen);
             session.LogIn();
 
-            Assert.Contains("==== DashboardPage ====", session.Restart());
+            Assert.Contains("==== DashboardPage ====", session.Restart(backend: true));
 
             lock (session.Store.Gate) session.Store.Tokens.ForEach(t => t.Expires = DateTime.Now.AddMinutes(-1));
             var screen = session.Restart();

@@ -345,6 +345,7 @@ public static class Api
                 try { result = handler(call); }
                 catch (ApiError e) { result = fail; error = new { ErrorMessage = e.Message, e.IsPublic }; }
                 catch (JsonException e) { result = fail; error = new { ErrorMessage = "Malformed request: " + e.Message, IsPublic = false }; }
+                s.Save();
                 return result as IResult ?? Results.Content(JsonConvert.SerializeObject(new { Result = result, Error = error }), "application/json", Encoding.UTF8);
             }
         });

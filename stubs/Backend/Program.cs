@@ -13,11 +13,11 @@ public static class BackendHost
     /// <summary>The bound address of the host started last, e.g. "http://127.0.0.1:41234" (no slash).</summary>
     public static string Address { get; private set; }
 
-    /// <summary>Starts a host on <paramref name="url"/> (port 0 picks a free one) with a fresh store
-    /// from the seed file, and returns it running. Stop it with StopAsync/DisposeAsync.</summary>
-    public static WebApplication Start(string url = "http://127.0.0.1:0", string seedFile = null)
+    /// <summary>Starts a host on <paramref name="url"/> (port 0 picks a free one) with the store kept in
+    /// the state file, or a fresh one from the seed file, and returns it running. Stop it with StopAsync/DisposeAsync.</summary>
+    public static WebApplication Start(string url = "http://127.0.0.1:0", string seedFile = null, string stateFile = null)
     {
-        var store = Store.Load(seedFile);
+        var store = Store.Load(seedFile, stateFile);
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
         builder.Logging.ClearProviders();
         builder.WebHost.UseUrls(url);
@@ -43,7 +43,7 @@ public static class Program
         var i = Array.IndexOf(args, "--urls");
         var url = i >= 0 && i + 1 < args.Length ? args[i + 1]
             : args.FirstOrDefault(a => a.StartsWith("--urls="))?["--urls=".Length..] ?? "http://127.0.0.1:5080";
-        var app = BackendHost.Start(url);
+        var app = BackendHost.Start(url, stateFile: Environment.GetEnvironmentVariable("DRAMEMEX_BACKEND_DATA"));
         Console.WriteLine($"Backend stand-in listening on {BackendHost.Address} (set DRAMEMEX_API_URL={BackendHost.Address}/ and DRAMEMEX_LINKEDIN_URL={BackendHost.Address})");
         app.WaitForShutdown();
     }

@@ -1,5 +1,6 @@
-// Stand-in for the app's backend server: its in-memory data (loaded from seed.json), the sign-in
-// tokens it issues, the header hash it checks, and the outbox of mails it "sends".
+// Stand-in for the app's backend server: its data (loaded from seed.json, or from the state file it
+// keeps between starts), the sign-in tokens it issues, the header hash it checks, and the outbox of
+// mails it "sends".
 using System.Net;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -79,7 +80,7 @@ public class Token
     public int ParticipantID { get; set; }
     public DateTime Expires { get; set; }
     public bool Revoked { get; set; }
-    public bool Live => !Revoked && Expires > DateTime.Now;
+    [JsonIgnore] public bool Live => !Revoked && Expires > DateTime.Now;
 }
 
 public class LinkedInMember
@@ -93,7 +94,7 @@ public class LinkedInMember
 
 public class TranslationRow
 {
-    [JsonIgnore] public int LanguageId { get; set; }
+    public int LanguageId { get; set; }
     public string Key { get; set; }
     public string Translation { get; set; }
     public string Location { get; set; }
@@ -171,7 +172,7 @@ public enum RaterType { Colleague = 1, Subordinate, Self, Manager, Contacts }
 public class Store
 {
     /// <summary>Handlers run one at a time under this lock; tests touching the store mid-run should take it too.</summary>
-    public readonly object Gate = new();
+    [JsonIgnore] public readonly object Gate = new();
     public string ApiKey { get; set; }
     public string HashSalt { get; set; }
     public int TokenDays { get; set; }
@@ -187,38 +188,52 @@ public class Store
     public List<Questionnaire> Questionnaires { get; set; } = new();
     public List<Round> Rounds { get; set; } = new();
     public List<Rater> Raters { get; set; } = new();
-    [JsonIgnore] public List<TranslationRow> Translations { get; } = new();
-    [JsonIgnore] public List<Token> Tokens { get; } = new();
-    [JsonIgnore] public List<Answer> Answers { get; } = new();
+    [JsonProperty("TranslationRows")] public List<TranslationRow> Translations { get; } = new();
+    public List<Token> Tokens { get; } = new();
+    public List<Answer> Answers { get; } = new();
     /// <summary>(ParticipantID, QuestionnaireID) pairs bought with api/questionnairepayment/add.</summary>
-    [JsonIgnore] public HashSet<(int ParticipantID, int QuestionnaireID)> Purchases { get; } = new();
+    public HashSet<(int ParticipantID, int QuestionnaireID)> Purchases { get; } = new();
     /// <summary>Password-reset tokens mailed by api/email/sendforgottenpassword: token -> participant id.</summary>
-    [JsonIgnore] public Dictionary<string, int> ResetTokens { get; } = new();
-    [JsonIgnore] public List<Mail> Outbox { get; } = new();
-    [JsonProperty("Translations")] private Dictionary<string, Localized> SeedTranslations { get; set; }
+    public Dictionary<string, int> ResetTokens { get; } = new();
+    public List<Mail> Outbox { get; } = new();
+    [JsonProperty("Translations", NullValueHandling = NullValueHandling.Ignore)] private Dictionary<string, Localized> SeedTranslations { get; set; }
+    /// <summary>The file the whole store is kept in between starts (null: in memory only), and what was last written.</summary>
+    private string _stateFile, _saved;
 
-    /// <summary>Loads seed.json beside the assembly (or the copy built into it), or the given file.</summary>
-    public static Store Load(string seedFile = null)
+    /// <summary>Loads the state file when it exists, else seed.json beside the assembly (or the copy
+    /// built into it), or the given seed file; a given state file is written by Save.</summary>
+    public static Store Load(string seedFile = null, string stateFile = null)
     {
         seedFile ??= Path.Combine(AppContext.BaseDirectory, "seed.json");
         string json;
-        if (File.Exists(seedFile)) json = File.ReadAllText(seedFile);
+        var fromState = File.Exists(stateFile);
+        if (fromState) json = File.ReadAllText(stateFile);
+        else if (File.Exists(seedFile)) json = File.ReadAllText(seedFile);
         else
         {
             using var s = Assembly.GetExecutingAssembly().GetManifestResourceStream("DrameMex.Backend.seed.json");
             json = new StreamReader(s).ReadToEnd();
         }
         var store = JsonConvert.DeserializeObject<Store>(json);
-        store.Prepare();
+        store.Prepare(!fromState);
+        store._stateFile = stateFile;
+        store._saved = JsonConvert.SerializeObject(store);
         return store;
     }
 
-    private void Prepare()
+    /// <summary>Writes the whole store to the state file when it changed since it was last written.</summary>
+    public void Save()
     {
-        var now = DateTime.Now;
-        foreach (var (key, texts) in SeedTranslations ?? new())
-            foreach (var lang in Languages)
-                Translations.Add(new TranslationRow { LanguageId = lang.Id, Key = key, Translation = texts.TryGetValue(lang.Id, out var t) ? t : key, Location = "seed" });
+        if (_stateFile == null) return;
+        var json = JsonConvert.SerializeObject(this);
+        if (json == _saved) return;
+        File.WriteAllText(_stateFile, json);
+        _saved = json;
+    }
+
+    /// <summary>Logos are drawn at each start; the seed's texts and "days ago" turn into rows and dates once.</summary>
+    private void Prepare(bool fromSeed)
+    {
         foreach (var team in Organisations.SelectMany(o => o.Teams))
         {
             var theme = (JObject)DefaultThemes["Corporate"].DeepClone();
@@ -226,6 +241,12 @@ public class Store
             team.Theme = theme;
             team.Logo = Images.Logo(team.LogoColor ?? "#37474F");
         }
+        if (!fromSeed) return;
+        var now = DateTime.Now;
+        foreach (var (key, texts) in SeedTranslations ?? new())
+            foreach (var lang in Languages)
+                Translations.Add(new TranslationRow { LanguageId = lang.Id, Key = key, Translation = texts.TryGetValue(lang.Id, out var t) ? t : key, Location = "seed" });
+        SeedTranslations = null;
         foreach (var r in Rounds)
         {
             r.StartDate = now.AddDays(-(r.StartDaysAgo ?? 0));
@@ -250,7 +271,7 @@ public class Store
     // ---- look-ups and shared work ----
 
     public int NextId<T>(IEnumerable<T> items, Func<T, int> id) => items.Select(id).DefaultIfEmpty(0).Max() + 1;
-    public Organisation DefaultOrganisation => Organisations.First(o => o.IsDefault);
+    [JsonIgnore] public Organisation DefaultOrganisation => Organisations.First(o => o.IsDefault);
     public Organisation Organisation(int externalId) => Organisations.FirstOrDefault(o => o.ExternalId == externalId);
     public Team Team(Guid teamId) => Organisations.SelectMany(o => o.Teams).FirstOrDefault(t => t.TeamId == teamId);
     public Organisation OrganisationOf(Team team) => Organisations.First(o => o.Teams.Contains(team));

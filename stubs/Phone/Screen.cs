@@ -1,12 +1,16 @@
 // Stands in for the phone's display and touch screen: draws what a page shows as text, one element
-// a line, and numbers what a finger could touch. Items of lists are built from their templates
+// a line (a page's and a button's colour beside it, a picture as a file in the data folder's screen/
+// folder), and numbers what a finger could touch. Items of lists are built from their templates
 // here, as a renderer would, with the item as binding context and parented to their list.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -34,7 +38,7 @@ namespace DrameMex.Phone
             Targets.Clear();
             Menu.Clear();
             _layer = 0;
-            _text.Append("==== ").Append(page?.GetType().Name ?? "(no page)").Append(" ====\n");
+            _text.Append("==== ").Append(page?.GetType().Name ?? "(no page)").Append(" ====").Append(Hex(page?.BackgroundColor ?? Color.Default)).Append('\n');
             if (page != null) DrawPage(page);
             foreach (var popup in popups)
             {
@@ -87,6 +91,34 @@ namespace DrameMex.Phone
             return sb.ToString().Trim();
         }
 
+        /// <summary>" (#RRGGBB)" for a colour that is set (#AARRGGBB when not opaque), else nothing.</summary>
+        private static string Hex(Color color) =>
+            color.IsDefault ? "" : " (" + (color.A == 1 ? "#" + color.ToHex().Substring(3) : color.ToHex()) + ")";
+
+        /// <summary>A file or address by its name; a stream's bytes as a file in the data folder's
+        /// screen/ folder, named by their hash, so a new picture gets a new name.</summary>
+        private static string ImageName(ImageSource source)
+        {
+            switch (source)
+            {
+                case FileImageSource file: return file.File;
+                case UriImageSource uri: return uri.Uri?.ToString();
+                case StreamImageSource stream:
+                    using (var s = stream.Stream(CancellationToken.None).GetAwaiter().GetResult())
+                    {
+                        if (s == null) return "(empty)";
+                        var bytes = new MemoryStream();
+                        s.CopyTo(bytes);
+                        var name = "screen/" + Convert.ToHexString(SHA256.HashData(bytes.ToArray()))[..16].ToLowerInvariant() + ".png";
+                        var path = Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, name);
+                        Directory.CreateDirectory(Path.GetDirectoryName(path));
+                        if (!File.Exists(path)) File.WriteAllBytes(path, bytes.ToArray());
+                        return name;
+                    }
+                default: return source.GetType().Name;
+            }
+        }
+
         private static string LabelText(Label label) =>
             Clean(label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text);
 
@@ -125,7 +157,7 @@ namespace DrameMex.Phone
                     if (text.Length > 0 || tap != null) line = text;
                     break;
                 case Button button:
-                    line = Number(new Target(button)) + "button " + Clean(button.Text) + disabled;
+                    line = Number(new Target(button)) + "button " + Clean(button.Text) + Hex(button.BackgroundColor) + disabled;
                     break;
                 case Entry entry:
                     line = Number(new Target(entry)) + "entry " + Clean(entry.Placeholder) + ": " + Clean(entry.Text)
@@ -147,6 +179,9 @@ namespace DrameMex.Phone
                     break;
                 case Switch @switch:
                     line = Number(new Target(@switch)) + "switch " + (@switch.IsToggled ? "on" : "off") + disabled;
+                    break;
+                case Image image:
+                    if (image.Source != null) line = "image " + ImageName(image.Source);
                     break;
                 case WebView web:
                     line = "web: " + (web.Source as UrlWebViewSource)?.Url + (web.Source as HtmlWebViewSource)?.Html;
@@ -215,6 +250,7 @@ namespace DrameMex.Phone
         private void DrawItems(ItemsView itemsView, int depth, bool inTappable)
         {
             var source = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            if (itemsView is CarouselView carousel && source.Count > 0) source = new List<object> { source[Math.Clamp(carousel.Position, 0, source.Count - 1)] };   // one item is in sight
             var views = s_itemViews.GetOrCreateValue(itemsView);
             foreach (var gone in views.Keys.Where(k => !source.Contains(k)).ToList())
             {
