@@ -104,17 +104,14 @@ namespace DrameMex.Phone
                 case FileImageSource file: return file.File;
                 case UriImageSource uri: return uri.Uri?.ToString();
                 case StreamImageSource stream:
-                    using (var s = stream.Stream(CancellationToken.None).GetAwaiter().GetResult())
-                    {
-                        if (s == null) return "(empty)";
-                        var bytes = new MemoryStream();
-                        s.CopyTo(bytes);
-                        var name = "screen/" + Convert.ToHexString(SHA256.HashData(bytes.ToArray()))[..16].ToLowerInvariant() + ".png";
-                        var path = Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, name);
-                        Directory.CreateDirectory(Path.GetDirectoryName(path));
-                        if (!File.Exists(path)) File.WriteAllBytes(path, bytes.ToArray());
-                        return name;
-                    }
+                    var copy = new MemoryStream();
+                    using (var s = stream.Stream(CancellationToken.None).GetAwaiter().GetResult()) s.CopyTo(copy);
+                    var bytes = copy.ToArray();
+                    var name = "screen/" + Convert.ToHexString(SHA256.HashData(bytes))[..16].ToLowerInvariant() + ".png";
+                    var path = Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, name);
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    if (!File.Exists(path)) File.WriteAllBytes(path, bytes);
+                    return name;
                 default: return source.GetType().Name;
             }
         }
