@@ -116,13 +116,15 @@ namespace DrameMex.Tests
             var reminded = session.Store.Outbox.Where(m => m.Subject.StartsWith("Reminder")).Select(m => m.To);
             Assert.Equal(new[] { "rater2@example.com", "rater4@example.com" }, reminded.OrderBy(x => x));
 
-            session.Run("wait 2500");
-            Assert.Contains("==== DashboardPage ====", session.Run("back"));
-            session.Tap("Ongoing");
-
+            // The toast closes itself after two seconds, not the dialog opened above it meanwhile.
             Assert.Contains("Are you sure you want to end this round now?", session.Tap("Finish round"));
+            screen = session.Run("wait 2500");
+            Assert.Contains("Are you sure you want to end this round now?", screen);
+            Assert.DoesNotContain("Reminder sent", screen);
             Assert.Contains("==== OnGoingRoundPage ====", session.Tap("No"));
             Assert.Null(round.FinishedDate);
+            Assert.Contains("==== DashboardPage ====", session.Run("back"));
+            session.Tap("Ongoing");
 
             session.Tap("Finish round");
             screen = session.Tap("Yes");
@@ -223,6 +225,40 @@ namespace DrameMex.Tests
             Assert.Contains("Send reminder failed", screen);
             Assert.DoesNotContain("Reminder sent", screen);
             Assert.DoesNotContain(session.Store.Outbox, m => m.Subject.StartsWith("Reminder"));
+        }
+
+        [Fact]
+        public void RequestsRefusedOnceTheSessionEndedElsewhereSaySoAndChangeNothing()
+        {
+            using var session = new Session();
+            var round = SeedRound(session.Store, 2, (RaterType.Self, true));
+            session.LogIn();
+
+            session.Tap("Ongoing");
+            EndSessions(session.Store);
+            session.Tap("Finish round");
+            var screen = session.Tap("Yes");
+            Assert.Contains("==== OnGoingRoundPage ====", screen);
+            Assert.Contains("Failed", screen);
+            Assert.Contains("401 Unauthorized", screen);
+            Assert.Null(round.FinishedDate);
+
+            session.Tap("OK");
+            screen = session.Tap("Results overview");
+            Assert.Contains("There are no results available for this round", screen);
+            Assert.DoesNotContain("(busy)", screen);
+
+            session.Tap("OK");
+            session.Menu("Log out");
+            session.LogIn();
+            EndSessions(session.Store);
+            Assert.Contains("401 Unauthorized", session.Tap("Ongoing"));
+        }
+
+        private static void EndSessions(Store store)
+        {
+            lock (store.Gate)
+                store.Tokens.ForEach(t => t.Revoked = true);
         }
 
         /// <summary>An ongoing round of anna's, ten days in and four to go, with raters (type, answered).</summary>

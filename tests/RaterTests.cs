@@ -74,6 +74,12 @@ namespace DrameMex.Tests
             Assert.Equal(("Susan", "Sund", 1), (sue.FirstName, sue.LastName, sue.RaterTypeID));
             Assert.Equal(2, RatersOfRound(session).Count);
             Assert.Matches(@"group: Colleague\s+\[\d+\] item\s+Susan Sund", session.Tap("Manage raters"));
+
+            TapAfter(session, "group: Colleague", "item");
+            TypeAfter(session, "Name", "Susan");
+            session.Tap("Update rater");
+            sue = RatersOfRound(session).Single(r => r.Email == "sue@example.com");
+            Assert.Equal(("Susan", ""), (sue.FirstName, sue.LastName));
         }
 
         // ---- job 16: rate yourself ----
@@ -158,6 +164,9 @@ namespace DrameMex.Tests
 
             Assert.Contains("You cant add yourself as a rater", screen);
             Assert.Contains("==== AddOrUpdateRaterPage ====", screen);
+            session.Tap("OK");
+            TypeAfter(session, "Mail", "BOB@Acme.example");
+            Assert.Contains("You cant add yourself as a rater", session.Tap("Send invitation"));
             Assert.Empty(RatersOfRound(session));
             Assert.Empty(session.Store.Outbox);
         }

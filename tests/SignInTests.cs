@@ -222,6 +222,12 @@ namespace DrameMex.Tests
             session.Tap("OK");
 
             session.Tap("LinkedIn");
+            screen = session.Run("linkedin li-token-anna soon");
+            Assert.Contains("==== LogInPage ====", screen);
+            Assert.Contains("LinkedIn Error", screen);
+            session.Tap("OK");
+
+            session.Tap("LinkedIn");
             Assert.Contains("==== DashboardPage ====", session.Run("linkedin li-token-anna 5184000"));
             Assert.Equal(count, session.Store.Participants.Count);
             Assert.Equal("li-token-anna", session.Store.ParticipantByEmail("anna@example.com").AccessTokenLinkedIn);

@@ -166,12 +166,15 @@ namespace DrameMex.Mobile.Services
         internal async Task<byte[]> GetLogo(Guid teamId)
         {
             var url = "api/branding/logo";
-            AddHeaders(RequestAuthType.PreAuth, url);
+            var request = new HttpRequestMessage();
+            AddHeaders(request, RequestAuthType.PreAuth, url);
             url += $"?teamid={teamId}";
+            request.RequestUri = new Uri(_apiUrl + url);
 
-            // GetByteArrayAsync throws on a non-success status. It does not return an empty array
-            // in that case.
-            return await _httpClient.GetByteArrayAsync(_apiUrl + url);
+            // EnsureSuccessStatusCode throws on a non-success status. It does not return an empty
+            // array in that case.
+            var response = await _httpClient.SendAsync(request);
+            return await response.EnsureSuccessStatusCode().Content.ReadAsByteArrayAsync();
         }
 
         internal async Task<List<CompanionTranslationDto>> GetTranslationsAsync(int languageId)
@@ -278,11 +281,10 @@ namespace DrameMex.Mobile.Services
             return await Post<bool>("api/questionnairepayment/add", purchase);
         }
 
-        internal async Task FinishRound(int questionnaireRoundId)
+        internal async Task<bool> FinishRound(int questionnaireRoundId)
         {
-            // The round ID is part of the path and there is no body. The server's bool reply is
-            // ignored.
-            await Post<bool>("api/questionnaire/finishround/" + questionnaireRoundId, null);
+            // The round ID is part of the path and there is no body.
+            return await Post<bool>("api/questionnaire/finishround/" + questionnaireRoundId, null);
         }
 
         internal async Task<bool> SendReminders(int questionnaireRoundId)

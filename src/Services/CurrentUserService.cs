@@ -157,6 +157,11 @@ namespace DrameMex.Mobile.Services
                         App.CurrentUser.TeamId = org.TeamId;
 
                         var logo = await _apiService.GetLogo(org.TeamId);
+                        // An empty logo from the API falls back to the bundled default logo.
+                        if (logo.Length == 0)
+                        {
+                            logo = _styleService.GetDefaultLogo();
+                        }
                         if (logo != null)
                         {
                             App.CurrentUser.StyleTheme.Logo = ImageSource.FromStream(() => new MemoryStream(logo));

@@ -2,6 +2,7 @@ using DrameMex.Mobile.Models;
 using DrameMex.Mobile.Models.Api;
 using DrameMex.Mobile.Models.DTO;
 using DrameMex.Mobile.Utilities;
+using DrameMex.Mobile.ViewModels.Base;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
@@ -17,7 +18,7 @@ namespace DrameMex.Mobile.Services
 
     /// <summary>
     /// Base for API services. All requests share one HttpClient from DependencyService, and every
-    /// call rewrites its default headers, so the headers always belong to the most recent call.
+    /// call carries its own headers on its own request message, so calls can run at once.
     /// </summary>
     public class ServiceBase
     {
@@ -86,19 +87,22 @@ namespace DrameMex.Mobile.Services
         private async Task<LinkedInDataModel> GetLinkedIn<LinkedInDataModel>(string route, RequestAuthType reqType, ParticipantDto participant, params KeyValue[] parameters)
         {
             LastApiError = null;
-            AddHeaders(reqType, route, participant);
+            var request = new HttpRequestMessage();
+            AddHeaders(request, reqType, route, participant);
 
             try
             {
                 // Pairs are appended as given, in array order: [(a,1),(b,2)] gives "?a=1&b=2".
+                // Values are escaped; a null value is sent empty.
                 var query = string.Empty;
                 parameters.Do(p =>
                 {
                     query += query.HasValue() ? "&" : "?";
-                    query += $"{p.Key}={p.Value}";
+                    query += $"{p.Key}={Uri.EscapeDataString(p.Value ?? string.Empty)}";
                 });
 
-                var response = await _httpClient.GetAsync(_linkedInUrl + route + query);
+                request.RequestUri = new Uri(_linkedInUrl + route + query);
+                var response = await _httpClient.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
                     var apiResponse = JsonConvert.DeserializeObject<LinkedInDataModel>(await response.Content.ReadAsStringAsync());
@@ -109,6 +113,7 @@ namespace DrameMex.Mobile.Services
                     }
                     return apiResponse;
                 }
+                LastApiError = $"{(int)response.StatusCode} {response.ReasonPhrase}";
             }
             catch (Exception ex)
             {
@@ -121,7 +126,8 @@ namespace DrameMex.Mobile.Services
         private async Task<T> GetInternal<T>(string route, RequestAuthType reqType, ParticipantDto participant, params KeyValue[] parameters)
         {
             LastApiError = null;
-            AddHeaders(reqType, route, participant);
+            var request = new HttpRequestMessage();
+            AddHeaders(request, reqType, route, participant);
 
             try
             {
@@ -131,13 +137,14 @@ namespace DrameMex.Mobile.Services
                 parameters.Do(p =>
                 {
                     query += query.HasValue() ? "&" : "?";
-                    query += $"{p.Key}={p.Value}";
+                    query += $"{p.Key}={Uri.EscapeDataString(p.Value ?? string.Empty)}";
                 });
                 // Only the LinkedIn auth type goes to the LinkedIn host. Every other type uses
                 // _apiUrl.
                 var baseUrl = reqType.Equals(RequestAuthType.LinkedIn) ? _linkedInUrl : _apiUrl;
 
-                var response = await _httpClient.GetAsync(baseUrl + route + query);
+                request.RequestUri = new Uri(baseUrl + route + query);
+                var response = await _httpClient.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
                     // Backend responses are wrapped in APIResponseDto, so Result is unwrapped
@@ -158,6 +165,7 @@ namespace DrameMex.Mobile.Services
                     }
                     return apiResponse.Result;
                 }
+                LastApiError = $"{(int)response.StatusCode} {response.ReasonPhrase}";
             }
             catch (Exception ex)
             {
@@ -188,14 +196,15 @@ namespace DrameMex.Mobile.Services
         private async Task<T> PostInternal<T>(string route, object payload, RequestAuthType reqType, ParticipantDto participant)
         {
             LastApiError = null;
-            AddHeaders(reqType, route, participant);
+            var request = new HttpRequestMessage(HttpMethod.Post, _apiUrl + route);
+            AddHeaders(request, reqType, route, participant);
 
             try
             {
                 // A null payload is serialized as the JSON literal null.
-                var content = new StringContent(JsonConvert.SerializeObject(payload), Encoding.UTF8, "application/json");
+                request.Content = new StringContent(JsonConvert.SerializeObject(payload), Encoding.UTF8, "application/json");
                 
-                var response = await _httpClient.PostAsync(_apiUrl + route, content);
+                var response = await _httpClient.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
                     var apiResponse = JsonConvert.DeserializeObject<APIResponseDto<T>>(await response.Content.ReadAsStringAsync());
@@ -205,15 +214,16 @@ namespace DrameMex.Mobile.Services
                         return default;
                     }
 
-                    // Only errors flagged IsPublic are logged and exposed. Other errors leave
-                    // LastApiError null while Result is still returned.
-                    if (apiResponse.HasError && apiResponse.Error.IsPublic)
+                    // Every error is logged and sets LastApiError, but only errors flagged IsPublic
+                    // expose their text; the others give the common error text.
+                    if (apiResponse.HasError)
                     {
                         LogService.Add(apiResponse.Error.ErrorMessage);
-                        LastApiError = apiResponse.Error.ErrorMessage;
+                        LastApiError = apiResponse.Error.IsPublic ? apiResponse.Error.ErrorMessage : DependencyService.Get<LazyText>().TxtCommonError;
                     }
                     return apiResponse.Result;
                 }
+                LastApiError = $"{(int)response.StatusCode} {response.ReasonPhrase}";
             }
             catch (Exception ex)
             {
@@ -228,12 +238,11 @@ namespace DrameMex.Mobile.Services
         #region Private Methods
 
         /// <summary>
-        /// Clears all default headers first so headers from the previous auth type do not carry
-        /// over. Device info looks like "Android;Pixel 4;11;0".
+        /// Adds the headers to the one request they belong to, so no other call shares them.
+        /// Device info looks like "Android;Pixel 4;11;0".
         /// </summary>
-        protected void AddHeaders(RequestAuthType authType, string route, ParticipantDto participant = null)
+        protected void AddHeaders(HttpRequestMessage request, RequestAuthType authType, string route, ParticipantDto participant = null)
         {
-            _httpClient.DefaultRequestHeaders.Clear();
             var deviceInfo = string.Empty;
             deviceInfo = $"{DeviceInfo.Platform};{DeviceInfo.Model};{DeviceInfo.Version.Major};{DeviceInfo.Version.Minor}";
 
@@ -244,8 +253,8 @@ namespace DrameMex.Mobile.Services
                         // The server must hash the same string: the route without its query
                         // string, followed by the API key.
                         var hashed = Extensions.GetUrlEncodedHashString($"{route}{SharedPreferencesKeys.ApiKey}");
-                        _httpClient.DefaultRequestHeaders.Add(HttpHeader.AuthHeader.ToString(), hashed);
-                        _httpClient.DefaultRequestHeaders.Add(HttpHeader.DeviceInfo.ToString(), deviceInfo);
+                        request.Headers.Add(HttpHeader.AuthHeader.ToString(), hashed);
+                        request.Headers.Add(HttpHeader.DeviceInfo.ToString(), deviceInfo);
                         break;
                     }
                 case RequestAuthType.PreAuthParticipant:
@@ -253,17 +262,17 @@ namespace DrameMex.Mobile.Services
                         // The participant's email sits between the route and the key, so Email
                         // must not be null.
                         var hashed = Extensions.GetUrlEncodedHashString($"{route}{participant.Email}{SharedPreferencesKeys.ApiKey}");
-                        _httpClient.DefaultRequestHeaders.Add(HttpHeader.AuthHeader.ToString(), hashed);
-                        _httpClient.DefaultRequestHeaders.Add(HttpHeader.Email.ToString(), participant.Email);
-                        _httpClient.DefaultRequestHeaders.Add(HttpHeader.DeviceInfo.ToString(), deviceInfo);
+                        request.Headers.Add(HttpHeader.AuthHeader.ToString(), hashed);
+                        request.Headers.Add(HttpHeader.Email.ToString(), participant.Email);
+                        request.Headers.Add(HttpHeader.DeviceInfo.ToString(), deviceInfo);
                         break;
                     }
                 case RequestAuthType.LinkedIn:
                     {
                         // The LinkedIn token is sent twice, once under its own header name and
                         // once as a bearer Authorization. No device info is added.
-                        _httpClient.DefaultRequestHeaders.Add("oauth2_access_token", participant.AccessTokenLinkedIn);
-                        _httpClient.DefaultRequestHeaders.Add("Authorization", "bearer " + participant.AccessTokenLinkedIn);
+                        request.Headers.Add("oauth2_access_token", participant.AccessTokenLinkedIn);
+                        request.Headers.Add("Authorization", "bearer " + participant.AccessTokenLinkedIn);
                         break;
 
                     }
@@ -271,9 +280,9 @@ namespace DrameMex.Mobile.Services
                     {
                         // The auth and default case sends the stored AuthTokenHashed as is, with
                         // no hashing here.
-                        _httpClient.DefaultRequestHeaders.Add(HttpHeader.AuthHeader.ToString(), participant.AuthTokenHashed);
-                        _httpClient.DefaultRequestHeaders.Add(HttpHeader.Email.ToString(), participant.Email);
-                        _httpClient.DefaultRequestHeaders.Add(HttpHeader.DeviceInfo.ToString(), deviceInfo);
+                        request.Headers.Add(HttpHeader.AuthHeader.ToString(), participant.AuthTokenHashed);
+                        request.Headers.Add(HttpHeader.Email.ToString(), participant.Email);
+                        request.Headers.Add(HttpHeader.DeviceInfo.ToString(), deviceInfo);
                         break;
                     }
             }

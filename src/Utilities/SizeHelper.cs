@@ -76,14 +76,14 @@ namespace DrameMex.Mobile.Utilities
         }
 
         /// <summary>
-        /// Only int, double, string and Size inputs convert. Anything else, float included, is
-        /// logged and returns default(T).
+        /// Only int, double, string and Size inputs convert, and the scaled number is converted
+        /// back to T. Anything else, float included, is logged and returns default(T).
         /// </summary>
         public static T GetHeightSize<T>(T size)
         {
             try
             {
-                return (T)GetSize(size, typeof(T), true, CultureInfo.CurrentUICulture);
+                return (T)Convert.ChangeType(GetSize(size, typeof(T), true, CultureInfo.CurrentUICulture), typeof(T), CultureInfo.CurrentUICulture);
             }
             catch (Exception e)
             {
@@ -98,7 +98,7 @@ namespace DrameMex.Mobile.Utilities
 
             try
             {
-                return (T)GetSize(size, typeof(T), false, CultureInfo.CurrentUICulture);
+                return (T)Convert.ChangeType(GetSize(size, typeof(T), false, CultureInfo.CurrentUICulture), typeof(T), CultureInfo.CurrentUICulture);
             }
             catch (Exception e)
             {
@@ -167,9 +167,10 @@ namespace DrameMex.Mobile.Utilities
                             }
                         }
 
-                        // Parsed with the current culture and scaled as a height. Returned as
-                        // string, float or double to match the target.
-                        if (double.TryParse(str, out var size))
+                        // Markup numbers use a dot whatever the culture, so they are parsed
+                        // invariantly and scaled as a height. Returned as string, float or double
+                        // to match the target.
+                        if (double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out var size))
                         {
                             var s = new Size(0, size);
 
@@ -187,7 +188,7 @@ namespace DrameMex.Mobile.Utilities
                         }
                     }
 
-                    if (isHeight != null && double.TryParse(str, out var parsed))
+                    if (isHeight != null && double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out var parsed))
                     {
                         var s = (bool)isHeight ? new Size(0, parsed) : new Size(parsed, 0);
 

@@ -186,8 +186,8 @@ namespace DrameMex.Mobile.ViewModels
                 }, string.Empty);
                 return;
             }
-            // Compared case-sensitively, so the same address in different case is not caught.
-            if (RaterEmail.Equals(App.CurrentUser.Participant.Email))
+            // Compared ignoring case, so the same address in different case is caught too.
+            if (RaterEmail.Equals(App.CurrentUser.Participant.Email, StringComparison.OrdinalIgnoreCase))
             {
                 MessagingCenter.Send(new ErrorMessage()
                 {
@@ -202,16 +202,13 @@ namespace DrameMex.Mobile.ViewModels
             var names = RaterName.Trim().Split(' ');
 
             _rater.FirstName = names?.FirstOrDefault();
-            // With a single word the previous LastName on _rater is kept, not cleared.
-            if (names != null && names.Count() > 1)
-            {
-                _rater.LastName = names.LastOrDefault();
-            }
+            // With a single word the previous LastName on _rater is cleared.
+            _rater.LastName = names.Count() > 1 ? names.LastOrDefault() : string.Empty;
             _rater.Email = RaterEmail;
 
             _rater.LanguageID = SelectedLanguage.Id;
-            // SelectedRaterType may be null here, see LoadPickers.
-            _rater.RaterTypeID = SelectedRaterType.Id;
+            // SelectedRaterType may be null here, see LoadPickers; the rater then keeps its type.
+            _rater.RaterTypeID = SelectedRaterType?.Id ?? _rater.RaterTypeID;
 
             if(_isEditing)
             {

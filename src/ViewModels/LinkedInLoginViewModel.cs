@@ -38,6 +38,8 @@ namespace DrameMex.Mobile.ViewModels
                         Title = TxtLinkedInErrorTitle,
                         Message = TxtLinkedInErrorBody
                     }, string.Empty);
+                    Application.Current.MainPage = new LogInPage();
+                    return;
                 }
 
                 // Turns the expiry from seconds into whole days, rounding halves to even. The

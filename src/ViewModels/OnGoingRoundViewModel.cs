@@ -204,11 +204,14 @@ namespace DrameMex.Mobile.ViewModels
 
         private async Task OnFinishRound()
         {
-            // Nothing is sent unless the user confirms. The result of FinishRound is not checked,
-            // and the shell is rebuilt whether or not it succeeded.
+            // Nothing is sent unless the user confirms, and a failure is shown on this page.
             if (await Alert.ShowQuestion(LazyText.TxtEndRound))
             {
-                await ApiService.FinishRound(OnGoingRound.QuestionnaireRoundId);
+                if (!await ApiService.FinishRound(OnGoingRound.QuestionnaireRoundId))
+                {
+                    Alert.Show(LazyText.TxtFailed, ApiService.LastApiError);
+                    return;
+                }
                 // Replacing MainPage with a new AppShell drops the whole navigation stack and
                 // returns to the dashboard from scratch.
                 Application.Current.MainPage = new AppShell();

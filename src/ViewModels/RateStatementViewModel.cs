@@ -47,7 +47,7 @@ namespace DrameMex.Mobile.ViewModels
         {
             Parent = parent;
             // Busy until StageEntered, which also switches TxtEvaluateOn from the loading text to
-            // the prompt. TxtEvaluateOn itself never gets a change notification.
+            // the prompt and raises its change.
             IsBusy = true;
         }
 
@@ -77,6 +77,7 @@ namespace DrameMex.Mobile.ViewModels
         public void StageEntered()
         {
             IsBusy = false;
+            OnPropertyChanged(nameof(TxtEvaluateOn));
             OnPropertyChanged(nameof(IsTextBased));
             OnPropertyChanged(nameof(IsScoreBased));
         }

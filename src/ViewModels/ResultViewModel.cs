@@ -77,7 +77,7 @@ namespace DrameMex.Mobile.ViewModels
 
             if (_result == null)
             {
-                // IsBusy stays true on this path, since the return comes before it is reset.
+                IsBusy = false;
                 Alert.Show(LazyText.TxtNoResultsAvail);
                 return;
             }

@@ -17,9 +17,8 @@ namespace DrameMex.Mobile.ViewModels
 
         protected override void OnPageEntered(object pageData)
         {
-            // The rater's name is put into the text before translating, so the whole sentence is
-            // looked up as a key.
-            Title = Translate($"Thank you {(string)pageData}");
+            // Only the fixed text is translated; the rater's name is put in after.
+            Title = $"{Translate("Thank you")} {(string)pageData}";
         }
 
         private void OnGotoLoginPage(object obj)

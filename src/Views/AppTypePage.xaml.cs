@@ -21,9 +21,9 @@ namespace DrameMex.Mobile.Views
             var pos = 0;
             IntroText.Text = _vm.TxtIntroText1;
 
-            // Fires every ten seconds for as long as the app runs, because the callback always
-            // returns true. Each tick scrolls the carousel to the next index and switches the
-            // intro text between the two view-model strings.
+            // Fires every ten seconds while the page is shown; it stops once the page is left. Each
+            // tick scrolls the carousel to the next index and switches the intro text between the
+            // two view-model strings.
             Device.StartTimer(TimeSpan.FromSeconds(10), () =>
             {
                 AppTypeCarousel.ScrollTo(pos, position: ScrollToPosition.MakeVisible);
@@ -34,7 +34,7 @@ namespace DrameMex.Mobile.Views
                 // handle indexes past the end.
                 pos++;
 
-                return true;
+                return Parent != null;
             });
         }
 

@@ -86,6 +86,22 @@ namespace Rg.Plugins.Popup.Services
             });
         }
 
+        /// <summary>
+        /// Takes this page off the stack wherever it lies.
+        /// </summary>
+        public Task RemovePageAsync(PopupPage page, bool animate = true)
+        {
+            return Device.InvokeOnMainThreadAsync(() =>
+            {
+                lock (_stack)
+                {
+                    if (!_stack.Remove(page))
+                        return;
+                }
+                page.SendDisappearing();
+            });
+        }
+
         public async Task PopAllAsync(bool animate = true)
         {
             while (PopupStack.Count > 0)

@@ -68,9 +68,8 @@ namespace DrameMex.Mobile.Models.Api
                 if (round == null)
                     return 0;
 
-                // Rounds shorter than one day give zero here, so the division yields infinity or
-                // NaN.
-                var totalDaysInRange = round.EndDate.Subtract(round.StartDate).Days;
+                // Counted with the day's fraction, so a round shorter than one day is not zero.
+                var totalDaysInRange = round.EndDate.Subtract(round.StartDate).TotalDays;
 
                 // Example: started 3 days ago, 10-day round gives 0.3; not clamped, so past the
                 // end it exceeds 1.

@@ -29,9 +29,9 @@ namespace DrameMex.Mobile.Views.Components
             }
         }
 
-        public string BackCommand
+        public ICommand BackCommand
         {
-            get { return (string)GetValue(BackCommandProperty); }
+            get { return (ICommand)GetValue(BackCommandProperty); }
             set { SetValue(BackCommandProperty, value); }
         }
 

@@ -19,11 +19,12 @@ namespace DrameMex.Mobile.Views.Components
                 propertyChanged: OnProgressChanged);
 
         /// <summary>
-        /// ProgressBar.Progress takes a fraction from 0 to 1, so pass 0.3 rather than 30.
+        /// ProgressBar.Progress takes a fraction from 0 to 1, so pass 0.3 rather than 30; null
+        /// empties the bar.
         /// </summary>
         private static void OnProgressChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            (bindable as RoundTotalView).ProgressView.Progress = (float) newValue;
+            (bindable as RoundTotalView).ProgressView.Progress = (newValue as float?) ?? 0;
         }
 
         public float? Progress
@@ -63,7 +64,7 @@ namespace DrameMex.Mobile.Views.Components
 
         private static void OnCountChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            (bindable as RoundTotalView).CountText.Text = newValue.ToString();
+            (bindable as RoundTotalView).CountText.Text = newValue?.ToString();
         }
 
         public int? Count
@@ -81,7 +82,7 @@ namespace DrameMex.Mobile.Views.Components
 
         private static void OnTotalChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            (bindable as RoundTotalView).TotalText.Text = newValue.ToString();
+            (bindable as RoundTotalView).TotalText.Text = newValue?.ToString();
         }
 
         public int? Total

@@ -47,6 +47,7 @@ namespace DrameMex.Mobile.Views.Components
 			var accordion = bindable as SummaryAccordion;
 
             accordion.NumberText.Text = newValue?.ToString();
+            accordion._circleCanvas.InvalidateSurface();
         }
 
         public int TitleNumber
@@ -106,8 +107,8 @@ namespace DrameMex.Mobile.Views.Components
             using (var paint = new SKPaint())
             {
                 paint.IsAntialias = true;
-                // The colour is read on each repaint. OnTitleNumberChanged only updates the label,
-                // so a new number recolours the circle only when the canvas next paints.
+                // The colour is read on each repaint, and OnTitleNumberChanged repaints, so a new
+                // number recolours the circle.
                 paint.Color = GetCircleColor().ToSKColor();
                 paint.Style = SKPaintStyle.Fill;
 

@@ -52,8 +52,8 @@ namespace DrameMex.Mobile.Views.Components
                 paint.Style = SKPaintStyle.Stroke;
                 paint.StrokeWidth = 1f;
                 // Info gives device pixels, so the stroke is one physical pixel thick at any
-                // screen density.
-                canvas.DrawLine(0, 0, info.Width, 0, paint);
+                // screen density; drawn through the middle of the top pixel row, it is not clipped.
+                canvas.DrawLine(0, 0.5f, info.Width, 0.5f, paint);
             }
         }
     }

@@ -30,13 +30,13 @@ public partial class QuestionDialog : PopupPage
 
 	private async void YesButton_Clicked(object sender, EventArgs e)
 	{
-		_proceed.SetResult(true);
+		_proceed.TrySetResult(true);
 		await PopupNavigation.Instance.PopAllAsync(true);
 	}
 
 	private async void NoButton_Clicked(object sender, EventArgs e)
 	{
-		_proceed.SetResult(false);
+		_proceed.TrySetResult(false);
 		await PopupNavigation.Instance.PopAllAsync(true);
 	}
 

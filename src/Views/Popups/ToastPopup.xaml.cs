@@ -1,6 +1,7 @@
 namespace DrameMex.Mobile.Views.Popups;
 
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Pages;
@@ -13,13 +14,15 @@ public partial class ToastPopup : PopupPage
 {
     public static async Task Show(string message, ToastType type = ToastType.Info)
     {
-        await PopupNavigation.Instance.PushAsync(new ToastPopup(message, type));
+        var toast = new ToastPopup(message, type);
+        await PopupNavigation.Instance.PushAsync(toast);
         
-        // Auto-close after 2 seconds
-        _ = Task.Delay(2000).ContinueWith(async _ =>
+        // Auto-close this toast, not the popup on top, after 2 seconds on the UI thread
+        _ = Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(async () =>
         {
-           await PopupNavigation.Instance.PopAsync();
-        });
+            if (PopupNavigation.Instance.PopupStack.Contains(toast))
+                await PopupNavigation.Instance.RemovePageAsync(toast);
+        }));
     }
 
     /// <summary>
