@@ -7,13 +7,13 @@ namespace DrameMex.Mobile.Extensions
         /// <summary>
         /// Both must be non-empty and equal with ordinal, case-sensitive comparison.
         /// </summary>
-        public static bool IsValidPasswordCombination(this string target, string secondtarget)
+        public static bool IsValidPasswordCombination(this string target, string secondTarget)
         {
             return !string.IsNullOrEmpty(target)
-                && !string.IsNullOrEmpty(secondtarget)
-                && target.Equals(secondtarget);
+                && !string.IsNullOrEmpty(secondTarget)
+                && target.Equals(secondTarget);
         }
-        public static bool IsValidEmailAdress(this string target)
+        public static bool IsValidEmailAddress(this string target)
         {
             if (string.IsNullOrWhiteSpace(target))
                 return false;

@@ -16,7 +16,7 @@ namespace DrameMex.Mobile.Models
         public CompanionOrganizationDto Organization { get; set; } = new CompanionOrganizationDto();
         public ParticipantDto Participant { get; set; } = new ParticipantDto();
         public Guid? TeamId { get; set; }
-        public List<int> AvaliableLanguages { get; set; } = new List<int>();
+        public List<int> AvailableLanguages { get; set; } = new List<int>();
 
         /// <summary>
         /// Returns the participant's language if positive, else the organisation's, else 1.

@@ -14,6 +14,6 @@ namespace DrameMex.Mobile.Models
         /// Null when there is no invitation date. Otherwise uses the current culture's short date
         /// format.
         /// </summary>
-        public string InvitiationDateDisplay => InvitationDate?.ToShortDateString();
+        public string InvitationDateDisplay => InvitationDate?.ToShortDateString();
     }
 }

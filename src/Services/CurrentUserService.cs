@@ -66,13 +66,13 @@ namespace DrameMex.Mobile.Services
 
                 // The language comes from the participant if set, then the organisation, then 1.
                 // For example, LanguageID 0 with org LanguageId 4 gives 4.
-                var languageid = user.LanguageID > 0 ? user.LanguageID : org.LanguageId.HasValue ? org.LanguageId.Value : 1;
+                var languageId = user.LanguageID > 0 ? user.LanguageID : org.LanguageId.HasValue ? org.LanguageId.Value : 1;
 
                 App.CurrentUser.TeamId = user.TeamId;
                 App.CurrentUser.StyleTheme = new StyleTheme(theme);
                 App.CurrentUser.Organization = org;
                 App.CurrentUser.StyleTheme.Logo = ImageSource.FromStream(() => new MemoryStream(logo));
-                App.CurrentUser.Translations = await _apiService.GetTranslationsAsync(languageid);
+                App.CurrentUser.Translations = await _apiService.GetTranslationsAsync(languageId);
                 _lazyText.RegisterTranslations();
             }
         }
@@ -87,7 +87,7 @@ namespace DrameMex.Mobile.Services
             {
                 var user = LocalStorage.GetUser();
 
-                App.CurrentUser.AvaliableLanguages = new List<int>() { 1, 4 };
+                App.CurrentUser.AvailableLanguages = new List<int>() { 1, 4 };
 
                 if (user != null)
                 {

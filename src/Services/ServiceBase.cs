@@ -59,11 +59,10 @@ namespace DrameMex.Mobile.Services
         /// <summary>
         /// Gets LinkedIn data such as email and name
         /// </summary>
-        protected async Task<LinkedInDataModel> GetLinkedIn<LinkedInDataModel>(string route, params KeyValue[] parameters)
+        protected async Task<T> GetLinkedIn<T>(string route, params KeyValue[] parameters)
         {
-            // The type parameter shadows the LinkedInDataModel class, so the caller picks the
-            // result type. Headers carry the participant's LinkedIn access token.
-            return await GetLinkedIn<LinkedInDataModel>(route, RequestAuthType.LinkedIn, App.CurrentUser.Participant, parameters);
+            // Headers carry the participant's LinkedIn access token.
+            return await GetLinkedIn<T>(route, RequestAuthType.LinkedIn, App.CurrentUser.Participant, parameters);
         }
 
         /// <summary>
@@ -84,7 +83,7 @@ namespace DrameMex.Mobile.Services
         /// The body is deserialized directly into the result type, not through APIResponseDto, and
         /// the base is always _linkedInUrl.
         /// </summary>
-        private async Task<LinkedInDataModel> GetLinkedIn<LinkedInDataModel>(string route, RequestAuthType reqType, ParticipantDto participant, params KeyValue[] parameters)
+        private async Task<T> GetLinkedIn<T>(string route, RequestAuthType reqType, ParticipantDto participant, params KeyValue[] parameters)
         {
             LastApiError = null;
             var request = new HttpRequestMessage();
@@ -105,7 +104,7 @@ namespace DrameMex.Mobile.Services
                 var response = await _httpClient.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
-                    var apiResponse = JsonConvert.DeserializeObject<LinkedInDataModel>(await response.Content.ReadAsStringAsync());
+                    var apiResponse = JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
                     if (apiResponse == null)
                     {
                         LastApiError = "LinkedIn returned error";

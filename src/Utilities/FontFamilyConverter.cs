@@ -15,14 +15,14 @@ namespace DrameMex.Mobile.Utilities
 
             // The style code is the text after the first '-' and is matched case-insensitively. No
             // '-' or an unknown code gives the solid family.
-            string[] unicode = ((string)value).Split('-');
+            string[] parts = ((string)value).Split('-');
 
-            if (unicode.Length == 1)
+            if (parts.Length == 1)
             {               
                 return Default();
             }
 
-            var fontType = unicode[1];
+            var fontType = parts[1];
 
             // Each key must be defined in Application.Current.Resources.
             switch (fontType.ToLower())

@@ -227,14 +227,13 @@ namespace DrameMex.Mobile.Utilities
         {
             try
             {
-                // The locals named width and height hold the opposite axis from their names.
-                var width = (size.Height * 3.5) / DisplayInfo.Density;
-                var height = (size.Width * 3.5) / DisplayInfo.Density;
+                var height = (size.Height * 3.5) / DisplayInfo.Density;
+                var width = (size.Width * 3.5) / DisplayInfo.Density;
 
                 return new Size()
                 {
-                    Height = Math.Round(width * (DisplayInfo.Width / 1440), 2),
-                    Width = Math.Round(height * (DisplayInfo.Height / 3040), 2)
+                    Height = Math.Round(height * (DisplayInfo.Width / 1440), 2),
+                    Width = Math.Round(width * (DisplayInfo.Height / 3040), 2)
                 };
             }
             catch

@@ -101,7 +101,7 @@ namespace DrameMex.Mobile.ViewModels
         private void LoadPickers(RaterDto rater)
         {
             // Languages
-            foreach (var availableLanguage in App.CurrentUser.AvaliableLanguages)
+            foreach (var availableLanguage in App.CurrentUser.AvailableLanguages)
             {
                 Languages.Add(new IdValue
                 {
@@ -165,7 +165,7 @@ namespace DrameMex.Mobile.ViewModels
         }
         #endregion Import contact
 
-        #region SendInivation
+        #region SendInvitation
         private async void OnSendInvitation(object obj)
         {
             if (string.IsNullOrWhiteSpace(RaterName))
@@ -177,7 +177,7 @@ namespace DrameMex.Mobile.ViewModels
                 }, string.Empty);
                 return;
             }
-            if (!RaterEmail.IsValidEmailAdress())
+            if (!RaterEmail.IsValidEmailAddress())
             {
                 MessagingCenter.Send(new ErrorMessage()
                 {

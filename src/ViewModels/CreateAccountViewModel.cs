@@ -173,7 +173,7 @@ namespace DrameMex.Mobile.ViewModels
 
         private bool ValidateEmail()
         {
-            if (!Email.IsValidEmailAdress())
+            if (!Email.IsValidEmailAddress())
             {
                 MessagingCenter.Send(new ErrorMessage
                 {

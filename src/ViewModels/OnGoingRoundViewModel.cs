@@ -97,7 +97,7 @@ namespace DrameMex.Mobile.ViewModels
             OnGoingRound.QuestionnaireRoundId = _pageData.QuestionnaireRoundID;
             // The RoundTotalModel instances are reused and only their fields are overwritten here,
             // so bindings set up at construction keep pointing at the same objects.
-            InitializeRountTotals(OnGoingRound);
+            InitializeRoundTotals(OnGoingRound);
             // OnGoingRound is an auto-property without change notification, so bindings on it and
             // on the derived HasSelfRated are refreshed by hand.
             OnPropertyChanged(nameof(OnGoingRound));
@@ -108,7 +108,7 @@ namespace DrameMex.Mobile.ViewModels
         /// Fills each group with completed count over invited count, e.g. Count 3 and Total 5 for
         /// "3 of 5 responded".
         /// </summary>
-        private void InitializeRountTotals(OnGoingRoundDto round)
+        private void InitializeRoundTotals(OnGoingRoundDto round)
         {
             Totals.Title = Translate("Total responses");
             Totals.Count = round.NumberOfCompleted;

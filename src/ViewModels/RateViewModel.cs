@@ -202,7 +202,7 @@ namespace DrameMex.Mobile.ViewModels
                 if (ValidateCompleted() && !_isFinished)
                 {
                     _isFinished = true;
-                    CreateScoreReponse();
+                    CreateScoreResponse();
                 }
             }
             else if (_statementContexts[_currentIndex].IsNoneSelected)
@@ -238,7 +238,7 @@ namespace DrameMex.Mobile.ViewModels
         /// A missing RaterId means the current user is rating themselves; a rater record of type 3
         /// is created first so its id can go into every answer.
         /// </summary>
-        private async void CreateScoreReponse()
+        private async void CreateScoreResponse()
         {
             bool isSelfRating = !_raterData.RaterId.HasValue;
 

@@ -88,7 +88,7 @@ namespace DrameMex.Mobile.ViewModels
             {
                 // The counters are captured by the Select lambdas, so numbers follow the order
                 // ToList walks the items, starting at 1.
-                int count = 1;
+                int categoryNumber = 1;
                 PageOneData = new ResultOneViewModel()
                 {
                     ChartPictures = _result.ChartPictures,
@@ -98,12 +98,12 @@ namespace DrameMex.Mobile.ViewModels
                                                             {
                                                                 Name = x.Key,
                                                                 Averages = x.Value,
-                                                                Number = count++
+                                                                Number = categoryNumber++
                                                             }).ToList()
                 };
 
-                int count1 = 1;
-                int count2 = 1;
+                int topNumber = 1;
+                int bottomNumber = 1;
                 PageTwoData = new ResultTwoViewModel()
                 {
                     TopResults = _result.TopResults.Select(x => 
@@ -111,7 +111,7 @@ namespace DrameMex.Mobile.ViewModels
                                                     {
                                                         Name = x.Key,
                                                         Average = x.Value,
-                                                        Number = count1++
+                                                        Number = topNumber++
                                                     }).ToList(),
 
 					BottomResults = _result.BottomResults.OrderBy(a => a.Value).Select(x =>
@@ -119,19 +119,19 @@ namespace DrameMex.Mobile.ViewModels
 													{
                                                         Name = x.Key,
                                                         Average = x.Value,
-                                                        Number = count2++,
+                                                        Number = bottomNumber++,
 													}).ToList(),
 				};
 
                 PageThreeData = new ResultThreeViewModel()
                 {
-                    OpenTextResults = _result.OpenTextResults.Select(or => new QuestionComments(){
-                                                                            Question = or.OpenTextQuestion,
-                                                                            Answers = or.RaterTypeAnswers.GroupBy(z => z.RaterType)
-                                                                                       .Select(gr => new AnswerGroup()
+                    OpenTextResults = _result.OpenTextResults.Select(question => new QuestionComments(){
+                                                                            Question = question.OpenTextQuestion,
+                                                                            Answers = question.RaterTypeAnswers.GroupBy(answer => answer.RaterType)
+                                                                                       .Select(group => new AnswerGroup()
                                                                                             {
-                                                                                                RaterType = gr.Key,
-                                                                                                Comments = gr.Select(t => t.Answer).ToList()
+                                                                                                RaterType = group.Key,
+                                                                                                Comments = group.Select(answer => answer.Answer).ToList()
                                                                                             }).ToList()
                                                                 }).ToList()
                 };

@@ -16,7 +16,7 @@ namespace DrameMex.Mobile.ViewModels
     {
         private int _questionnaireId;
         private string _questionnaireNameSubTitle;
-        private DateTime _lastSubmisstionDate;
+        private DateTime _lastSubmissionDate;
 		private DateTime _startDate;
 
 		public string TxtStartDate { get { return Translate("Start date"); } }
@@ -36,12 +36,12 @@ namespace DrameMex.Mobile.ViewModels
                 SetProperty(ref _questionnaireNameSubTitle, value);
             }
         }
-        public DateTime LastSubmisstionDate
+        public DateTime LastSubmissionDate
         {
-            get => _lastSubmisstionDate;
+            get => _lastSubmissionDate;
             set
             {
-                SetProperty(ref _lastSubmisstionDate, value);
+                SetProperty(ref _lastSubmissionDate, value);
             }
         }
 
@@ -59,7 +59,7 @@ namespace DrameMex.Mobile.ViewModels
             Title = Translate("Start new round");
 
             // An organization setting of zero or less falls back to closing 14 days from now.
-            LastSubmisstionDate = DateTime.Now.AddDays(App.CurrentUser.Organization.DaysToClose > 0 ? App.CurrentUser.Organization.DaysToClose : 14);
+            LastSubmissionDate = DateTime.Now.AddDays(App.CurrentUser.Organization.DaysToClose > 0 ? App.CurrentUser.Organization.DaysToClose : 14);
 
             StartDate = DateTime.Now;
             
@@ -81,7 +81,7 @@ namespace DrameMex.Mobile.ViewModels
         /// </summary>
         private bool ValidateInputs()
         {
-            if (_startDate > LastSubmisstionDate)
+            if (_startDate > LastSubmissionDate)
             {
                 Alert.Show(LazyText.TxtValidationFail, LazyText.TxtStartDateMustBe);
                 return false;
@@ -104,7 +104,7 @@ namespace DrameMex.Mobile.ViewModels
                 QuestionnaireID = _questionnaireId,
                 StartDate = DateTime.Now,
                 Description = QuestionnaireNameSubTitle,
-                LastSubmissionDate = LastSubmisstionDate,
+                LastSubmissionDate = LastSubmissionDate,
             };
 
             QuestionnaireRoundDto round = await ApiService.StartQuestionnaireRound(roundModel);

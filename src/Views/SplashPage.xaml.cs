@@ -28,7 +28,7 @@ namespace DrameMex.Mobile.Views
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            TryInitializeBackroundColor();
+            TryInitializeBackgroundColor();
 
             _tokenSource = new CancellationTokenSource();
             // Runs the pulse and the start-up work together; the await ends only after the last
@@ -36,7 +36,7 @@ namespace DrameMex.Mobile.Views
             await Task.WhenAll(ScaleAnimation(_tokenSource.Token), Init());
         }
 
-        private void TryInitializeBackroundColor()
+        private void TryInitializeBackgroundColor()
         {
             var color = Preferences.Get("DefaultSpashColor", null);
             // A missing preference or the value "red" keeps the XAML background #586172.

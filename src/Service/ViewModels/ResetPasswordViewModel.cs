@@ -62,7 +62,7 @@ namespace DrameMex.Mobile.Service.ViewModels
         {
             // Email starts null and nothing here sets it, so the check runs on whatever the
             // binding has written; an invalid address stops here before any request is sent.
-            if (!Email.IsValidEmailAdress())
+            if (!Email.IsValidEmailAddress())
             {
                 MessagingCenter.Send(new ErrorMessage()
                 {

@@ -158,8 +158,8 @@ namespace DrameMex.Mobile.Views.Components
                         continue;
                     }
 
-                    SKRect epart = new SKRect(currentPosition, y, currentPosition + part, y + _barHeight);
-                    canvas.DrawRect(epart, paint);
+                    SKRect segment = new SKRect(currentPosition, y, currentPosition + part, y + _barHeight);
+                    canvas.DrawRect(segment, paint);
                 }
                 // Middle segments increment index here. The capped segments increment it before
                 // their continue.

@@ -110,33 +110,33 @@ namespace DrameMex.Mobile.Views.Components
 
         private void AddGestures()
         {
-            var tapGestureRecognizer = new TapGestureRecognizer();
-            tapGestureRecognizer.Tapped += (s,e) =>
+            var firstTap = new TapGestureRecognizer();
+            firstTap.Tapped += (s,e) =>
             {
                 SelectedIndex = 0;
             };
-            FirstView.GestureRecognizers.Add(tapGestureRecognizer);
+            FirstView.GestureRecognizers.Add(firstTap);
 
-            var tapGestureRecognizer1 = new TapGestureRecognizer();
-            tapGestureRecognizer1.Tapped += (s, e) =>
+            var secondTap = new TapGestureRecognizer();
+            secondTap.Tapped += (s, e) =>
             {
                 SelectedIndex = 1;
             };
-            SecondView.GestureRecognizers.Add(tapGestureRecognizer1);
+            SecondView.GestureRecognizers.Add(secondTap);
 
-            var tapGestureRecognizer2 = new TapGestureRecognizer();
-            tapGestureRecognizer2.Tapped += (s, e) =>
+            var thirdTap = new TapGestureRecognizer();
+            thirdTap.Tapped += (s, e) =>
             {
                 SelectedIndex = 2;
             };
-            ThirdView.GestureRecognizers.Add(tapGestureRecognizer2);
+            ThirdView.GestureRecognizers.Add(thirdTap);
 
-            var tapGestureRecognizer3 = new TapGestureRecognizer();
-            tapGestureRecognizer3.Tapped += (s, e) =>
+            var fourthTap = new TapGestureRecognizer();
+            fourthTap.Tapped += (s, e) =>
             {
                 SelectedIndex = 3;
             };
-            ForthView.GestureRecognizers.Add(tapGestureRecognizer3);
+            FourthView.GestureRecognizers.Add(fourthTap);
         }
 
         void OnCanvasViewPaintSurface(object sender, SKPaintSurfaceEventArgs e)
@@ -150,7 +150,7 @@ namespace DrameMex.Mobile.Views.Components
             FirstView.TextColor = BorderColor;
             SecondView.TextColor = BorderColor;
             ThirdView.TextColor = BorderColor;
-            ForthView.TextColor = BorderColor;
+            FourthView.TextColor = BorderColor;
 
             var coordinates = GetCoordinates(info);
             DrawBorder(coordinates, canvas);
@@ -291,7 +291,7 @@ namespace DrameMex.Mobile.Views.Components
 
         private void DrawFourth(RoundBarCoordinates co, SKCanvas canvas)
         {
-            ForthView.TextColor = SelectTextColor;
+            FourthView.TextColor = SelectTextColor;
             using (var paint = new SKPaint())
             {
                 paint.IsAntialias = true;

@@ -13,12 +13,11 @@ namespace DrameMex.Mobile.Views.Components
 
         private static void OnLineColorChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var chTwo = bindable as ThinSeparator;
-            var chOne = (bindable as ThinSeparator);
+            var separator = bindable as ThinSeparator;
             // A null value falls back to red.
-            chOne._lineColor = newValue != null ? (Color)newValue : Color.Red;
+            separator._lineColor = newValue != null ? (Color)newValue : Color.Red;
             // Forces a repaint; otherwise the old colour stays until something else redraws.
-            chTwo._lineView.InvalidateSurface();
+            separator._lineView.InvalidateSurface();
         }
         /// <summary>
         /// This is the colour actually painted. It starts red so the line draws before LineColor is
