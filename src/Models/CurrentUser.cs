@@ -30,7 +30,7 @@ namespace DrameMex.Mobile.Models
                     return App.CurrentUser.Participant.LanguageID;
                 }
 
-                return App.CurrentUser.Organization.LanguageId ?? 1;
+                return App.CurrentUser.Organization.LanguageId ?? SharedPreferencesKeys.DefaultLanguageId;
             }
         }
 

@@ -66,7 +66,7 @@ namespace DrameMex.Mobile.Services
 
                 // The language comes from the participant if set, then the organisation, then 1.
                 // For example, LanguageID 0 with org LanguageId 4 gives 4.
-                var languageId = user.LanguageID > 0 ? user.LanguageID : org.LanguageId.HasValue ? org.LanguageId.Value : 1;
+                var languageId = user.LanguageID > 0 ? user.LanguageID : org.LanguageId.HasValue ? org.LanguageId.Value : SharedPreferencesKeys.DefaultLanguageId;
 
                 App.CurrentUser.TeamId = user.TeamId;
                 App.CurrentUser.StyleTheme = new StyleTheme(theme);
@@ -87,7 +87,7 @@ namespace DrameMex.Mobile.Services
             {
                 var user = LocalStorage.GetUser();
 
-                App.CurrentUser.AvailableLanguages = new List<int>() { 1, 4 };
+                App.CurrentUser.AvailableLanguages = new List<int>() { (int)Language.English, (int)Language.Swedish };
 
                 if (user != null)
                 {
@@ -106,7 +106,7 @@ namespace DrameMex.Mobile.Services
                 {
                     var defaultTheme = await _apiService.GetDefaultColorTheme(AppType.Private);
                     App.CurrentUser.StyleTheme = new StyleTheme(defaultTheme);
-                    App.CurrentUser.Translations = await _apiService.GetTranslationsAsync(1);
+                    App.CurrentUser.Translations = await _apiService.GetTranslationsAsync(SharedPreferencesKeys.DefaultLanguageId);
                     _lazyText.RegisterTranslations();
                     return new AppTypePage();
                 }
@@ -129,7 +129,7 @@ namespace DrameMex.Mobile.Services
                         logo = _styleService.GetDefaultLogo();
                     }
 
-                    var languageId = user.LanguageID > 0 ? user.LanguageID : org.LanguageId.HasValue ? org.LanguageId.Value : 1;
+                    var languageId = user.LanguageID > 0 ? user.LanguageID : org.LanguageId.HasValue ? org.LanguageId.Value : SharedPreferencesKeys.DefaultLanguageId;
 
                     App.CurrentUser.TeamId = user.TeamId;
                     App.CurrentUser.StyleTheme = new StyleTheme(theme);
@@ -143,7 +143,7 @@ namespace DrameMex.Mobile.Services
                     // Private users get the private default theme. Their language falls back to 1
                     // when unset.
                     App.CurrentUser.StyleTheme = new StyleTheme(await _apiService.GetDefaultColorTheme(AppType.Private));
-                    App.CurrentUser.Translations = await _apiService.GetTranslationsAsync(user.LanguageID > 0 ? user.LanguageID : 1);
+                    App.CurrentUser.Translations = await _apiService.GetTranslationsAsync(user.LanguageID > 0 ? user.LanguageID : SharedPreferencesKeys.DefaultLanguageId);
                     _lazyText.RegisterTranslations();
 
                     //Private user

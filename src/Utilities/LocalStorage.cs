@@ -14,12 +14,12 @@ namespace DrameMex.Mobile.Utilities
         public static void SetPaymentPending(List<Payment> pendingpayments)
         {
             string json = JsonConvert.SerializeObject(pendingpayments);
-            Preferences.Set("PendingPaymentKey", json);
+            Preferences.Set(SharedPreferencesKeys.PendingPaymentKey, json);
         }
 
         public static List<Payment> GetPendingPayments()
         {
-            string json = Preferences.Get("PendingPaymentKey", null);
+            string json = Preferences.Get(SharedPreferencesKeys.PendingPaymentKey, null);
             // Absent or blank storage gives a new empty list.
             if (json.HasValue())
             {
@@ -33,19 +33,19 @@ namespace DrameMex.Mobile.Utilities
             if (participant == null)
             {
                 // With the key cleared, GetUser returns null, the same as after ResetUser.
-                Preferences.Set("SavedUserKey", null);
+                Preferences.Set(SharedPreferencesKeys.SavedUserKey, null);
                 return;
             }
             // Mutates the caller's object: AuthTokenHashed is recomputed from token and email on
             // every save and stored with them.
             participant.AuthTokenHashed = (participant.AuthToken + participant.Email + "HASH-SALT-PLACEHOLDER").GetUrlEncodedHashString();
             string json = JsonConvert.SerializeObject(participant);
-            Preferences.Set("SavedUserKey", json);
+            Preferences.Set(SharedPreferencesKeys.SavedUserKey, json);
         }
 
         public static ParticipantDto GetUser()
         {
-            string json = Preferences.Get("SavedUserKey", null);
+            string json = Preferences.Get(SharedPreferencesKeys.SavedUserKey, null);
             if (json.HasValue())
             {
                 return JsonConvert.DeserializeObject<ParticipantDto>(json);
@@ -55,7 +55,7 @@ namespace DrameMex.Mobile.Utilities
 
         public static void ResetUser()
         {
-            Preferences.Set("SavedUserKey", null);
+            Preferences.Set(SharedPreferencesKeys.SavedUserKey, null);
         }
     }
 }

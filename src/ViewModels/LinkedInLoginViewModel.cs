@@ -90,7 +90,7 @@ namespace DrameMex.Mobile.ViewModels
                     Email = linkedInInfo.EmailAddress,
                     FirstName = linkedInInfo.LocalizedFirstName,
                     LastName = linkedInInfo.LocalizedLastName,
-                    LanguageID = 1,
+                    LanguageID = SharedPreferencesKeys.DefaultLanguageId,
                     OrganisationID = 1,
                     AccessTokenLinkedIn = linkedInData.AccessToken
                 };

@@ -156,8 +156,8 @@ namespace DrameMex.Mobile.ViewModels
 
         private async void OnAddRater(object obj)
         {
-            // A new rater starts with the current user's language and participant, and RaterTypeID
-            // 1 as its initial type; the edit page can change these.
+            // A new rater starts with the current user's language and participant, and Colleague
+            // as its initial type; the edit page can change these.
             var data = new RaterPageData
             {
                 OnGoingPageData = _pageData,
@@ -166,7 +166,7 @@ namespace DrameMex.Mobile.ViewModels
                     LanguageID = App.CurrentUser.EffectiveLanguage,
                     ParticipantID = App.CurrentUser.Participant.ParticipantID,
                     QuestionnaireRoundID = OnGoingRound.QuestionnaireRoundId,
-                    RaterTypeID = 1
+                    RaterTypeID = (int)RaterTypes.Colleague
                 }
             };
 

@@ -1,3 +1,4 @@
+using DrameMex.Mobile.Constants;
 using DrameMex.Mobile.Extensions;
 using DrameMex.Mobile.Models;
 using DrameMex.Mobile.Models.Api;
@@ -121,15 +122,15 @@ namespace DrameMex.Mobile.ViewModels
 
                 foreach (KeyValuePair<int, string> statement in item.Statements)
                 {
-                    // Category type 2 is the open-text kind; it starts with SelectedIndex 0 so the
-                    // all-scored check and the option conversion accept it without a score choice.
+                    // The open-text category type starts with SelectedIndex 0 so the all-scored check
+                    // and the option conversion accept it without a score choice.
                     _statementContexts.Add(new RateStatementViewModel(this)
                     {
                         CategoryColor = categoryColor,
                         CategoryTypeId = item.CategoryTypeId,
                         CategoryTitle = item.CategoryTitle,
-                        IsTextBased = item.CategoryTypeId == 2,
-                        SelectedIndex = item.CategoryTypeId == 2 ? 0 : (int?)null,
+                        IsTextBased = item.CategoryTypeId == (int)QuestionnaireCategoryType.OpenText,
+                        SelectedIndex = item.CategoryTypeId == (int)QuestionnaireCategoryType.OpenText ? 0 : (int?)null,
                         FirstName = participantName,
                         StatementId = statement.Key,
                         StatementIndex = statementIndex.ToString(),
@@ -235,8 +236,8 @@ namespace DrameMex.Mobile.ViewModels
         }
 
         /// <summary>
-        /// A missing RaterId means the current user is rating themselves; a rater record of type 3
-        /// is created first so its id can go into every answer.
+        /// A missing RaterId means the current user is rating themselves; a rater record of the self
+        /// type is created first so its id can go into every answer.
         /// </summary>
         private async void CreateScoreResponse()
         {
@@ -251,7 +252,7 @@ namespace DrameMex.Mobile.ViewModels
                     Email = App.CurrentUser.Participant.Email,
                     FirstName = App.CurrentUser.Participant.FirstName,
                     LastName = App.CurrentUser.Participant.LastName,
-                    RaterTypeID = 3,
+                    RaterTypeID = GeneralConstants.SelfRaterTypeId,
                     QuestionnaireRoundID = _raterData.QuestionnaireRoundId
                 });
             }
@@ -262,7 +263,7 @@ namespace DrameMex.Mobile.ViewModels
             {
                 CatergoryTypeId = vm.CategoryTypeId,
                 OpenTextAnswer = vm.ScoreText,
-                OptionTypeID = vm.IsScoreBased ? 2 : 0, // ScoreBased or OpenText on API
+                OptionTypeID = vm.IsScoreBased ? GeneralConstants.StatementOptionTypeID : 0, // ScoreBased or OpenText on API
                 RaterID = _raterData.RaterId.Value,
                 StatementID = vm.StatementId,
                 StatementOptionID = ConvertToStatementOptionId(vm.SelectedIndex.Value)
@@ -295,19 +296,19 @@ namespace DrameMex.Mobile.ViewModels
             switch (index)
             {
                 case 0: // 1
-                    return 7;
+                    return (int)StatementOptionIds.Ineffective;
                 case 1: // 2
-                    return 8;
+                    return (int)StatementOptionIds.NotVeryEffective;
                 case 2: // 3
-                    return 9;
+                    return (int)StatementOptionIds.FarlyEffective;
                 case 3: // 4
-                    return 10;
+                    return (int)StatementOptionIds.Effective;
                 case 4: // 5
-                    return 11;
+                    return (int)StatementOptionIds.VeryEffective;
                 case 5: // 6
-                    return 12;
+                    return (int)StatementOptionIds.ExtremelyEffective;
                 case 6: // 7
-                    return 13;
+                    return (int)StatementOptionIds.NotApplicable;
                 default:
                     throw new Exception("Not a valid id");
             }

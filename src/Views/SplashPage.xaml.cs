@@ -1,3 +1,4 @@
+using DrameMex.Mobile.Models;
 using DrameMex.Mobile.Services;
 using DrameMex.Mobile.Utilities;
 using System;
@@ -38,7 +39,7 @@ namespace DrameMex.Mobile.Views
 
         private void TryInitializeBackgroundColor()
         {
-            var color = Preferences.Get("DefaultSpashColor", null);
+            var color = Preferences.Get(SharedPreferencesKeys.DefaultSplashColor, null);
             // A missing preference or the value "red" keeps the XAML background #586172.
             if (color.HasValue() && color != "red")
             {
