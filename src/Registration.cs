@@ -46,7 +46,6 @@ namespace DrameMex.Mobile
             Routing.RegisterRoute(nameof(DashboardPage), typeof(DashboardPage));
             Routing.RegisterRoute(nameof(EditProfilePage), typeof(EditProfilePage));
             Routing.RegisterRoute(nameof(LogInPage), typeof(LogInPage));
-            Routing.RegisterRoute(nameof(LogInPage), typeof(LogInPage));
             Routing.RegisterRoute(nameof(WebViewPage), typeof(WebViewPage));
             Routing.RegisterRoute(nameof(StartQuestionnairePage), typeof(StartQuestionnairePage));
             Routing.RegisterRoute(nameof(OnGoingRoundPage), typeof(OnGoingRoundPage));

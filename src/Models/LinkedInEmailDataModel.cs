@@ -4,8 +4,6 @@ using System.Collections.Generic;
 namespace DrameMex.Mobile.Models
 {
     using Newtonsoft.Json;
-    using System;
-    using System.Collections.Generic;
 
     /// <summary>
     /// Element and Handle here are top-level types, separate from the ones nested in

@@ -1,5 +1,4 @@
 using MvvmHelpers;
-using System;
 
 namespace DrameMex.Mobile.Models
 {
@@ -51,7 +50,7 @@ namespace DrameMex.Mobile.Models
             {
                 if (Total > 0 && Count > 0)
                 {
-                    return Convert.ToSingle((Convert.ToDouble(Count)/Convert.ToDouble(Total)));
+                    return (float)((double)Count / Total);
                 }
                 else
                 {

@@ -2,7 +2,6 @@ using DrameMex.Mobile.Models.Api;
 using Xamarin.Forms;
 using System.Diagnostics;
 using System.Linq;
-using TranslationRow = System.Collections.Generic.KeyValuePair<string, string>;
 
 namespace DrameMex.Mobile.Services
 {

@@ -1,6 +1,5 @@
 using DrameMex.Mobile.Models;
 using System.Collections.Generic;
-using TranslationRow = System.Collections.Generic.KeyValuePair<string, string>;
 
 namespace DrameMex.Mobile.Services
 {

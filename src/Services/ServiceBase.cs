@@ -242,8 +242,7 @@ namespace DrameMex.Mobile.Services
         /// </summary>
         protected void AddHeaders(HttpRequestMessage request, RequestAuthType authType, string route, ParticipantDto participant = null)
         {
-            var deviceInfo = string.Empty;
-            deviceInfo = $"{DeviceInfo.Platform};{DeviceInfo.Model};{DeviceInfo.Version.Major};{DeviceInfo.Version.Minor}";
+            var deviceInfo = $"{DeviceInfo.Platform};{DeviceInfo.Model};{DeviceInfo.Version.Major};{DeviceInfo.Version.Minor}";
 
             switch (authType)
             {

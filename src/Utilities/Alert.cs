@@ -34,9 +34,7 @@ namespace DrameMex.Mobile.Utilities
 
             await PopupNavigation.Instance.PushAsync(alert);
 
-            await proceed.Task;
-
-            return proceed.Task.Result;
+            return await proceed.Task;
         }
     }
 }

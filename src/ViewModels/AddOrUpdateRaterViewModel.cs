@@ -85,7 +85,6 @@ namespace DrameMex.Mobile.ViewModels
             _onGoingPageData = data.OnGoingPageData;
             QuestionnaireName = _onGoingPageData.Description;
             _rater = data.Rater;
-            QuestionnaireName = _onGoingPageData.Description;
             RaterEmail = data.Rater.Email;
             RaterName = $"{data.Rater.FirstName} {data.Rater.LastName}";
             LoadPickers(data.Rater);

@@ -56,7 +56,7 @@ namespace DrameMex.Mobile.ViewModels
                 if (theme != null)
                 {
                     var styleService = DependencyService.Get<StyleService>();
-                    var logoArray = await _apiService.GetLogo((System.Guid)App.CurrentUser.TeamId);
+                    var logoArray = await _apiService.GetLogo(App.CurrentUser.TeamId.Value);
                     // An empty logo from the API falls back to the bundled default logo.
                     if (logoArray.Length <= 0)
                     {

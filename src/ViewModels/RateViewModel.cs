@@ -319,7 +319,7 @@ namespace DrameMex.Mobile.ViewModels
             // Fraction of steps passed, 0 on the first statement and 1 on the last, for example
             // index 2 of 5 statements gives 2 / 4 = 0.5. With a single statement this divides by
             // zero.
-            ProgressPercent = System.Convert.ToDouble(_currentIndex) / System.Convert.ToDouble(_statementContexts.Count - 1);
+            ProgressPercent = (double)_currentIndex / (_statementContexts.Count - 1);
         }
 
         #endregion

@@ -73,7 +73,7 @@ namespace DrameMex.Mobile.Models.Api
 
                 // Example: started 3 days ago, 10-day round gives 0.3; not clamped, so past the
                 // end it exceeds 1.
-                return (double)DateTime.Now.Subtract(round.StartDate).Days / totalDaysInRange;
+                return DateTime.Now.Subtract(round.StartDate).Days / totalDaysInRange;
 
             }
         }

@@ -66,7 +66,7 @@ namespace DrameMex.Mobile.ViewModels.Base
                 .Do(p =>
                 {
                     // the property access gets added to translations
-                    var val = p.GetValue(this);
+                    p.GetValue(this);
                 });
         }
     }
