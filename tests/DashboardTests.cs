@@ -9,7 +9,7 @@ namespace DrameMex.Tests
 {
     /// <summary>
     /// The dashboard and the rounds: cards, buying, starting, previewing, the ongoing round and the
-    /// results (GAPS.md jobs 9-13 and 18).
+    /// results.
     /// </summary>
     public class DashboardTests
     {

@@ -9,11 +9,11 @@ using Xunit;
 namespace DrameMex.Tests
 {
     /// <summary>
-    /// Edit profile, the shell's menu and the texts the app sends to the server (jobs 19-21).
+    /// Edit profile, the shell's menu and the texts the app sends to the server.
     /// </summary>
     public class ProfileTests
     {
-        // ---- job 19: edit profile ----
+        // ---- edit profile ----
 
         [Fact]
         public void EditProfileLoadsThePersonAndSavesChanges()
@@ -110,7 +110,7 @@ namespace DrameMex.Tests
             Assert.Equal(("Anna", "Anna123!"), (anna.FirstName, anna.Password));
         }
 
-        // ---- job 20: the shell's menu ----
+        // ---- the shell's menu ----
 
         [Fact]
         public void ShellMenuOpensThePagesAndTheOrganisationsLinks()
@@ -191,7 +191,7 @@ namespace DrameMex.Tests
             Assert.DoesNotContain("expired", screen);
         }
 
-        // ---- job 21: texts without a translation ----
+        // ---- texts without a translation ----
 
         [Fact]
         public void AMissingTextIsSentOnceAndThenReadFromTheServer()

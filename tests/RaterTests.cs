@@ -7,12 +7,12 @@ using Xunit;
 namespace DrameMex.Tests
 {
     /// <summary>
-    /// Raters and rating (jobs 14-17): add, import and update raters, manage raters, rate yourself,
+    /// Raters and rating: add, import and update raters, manage raters, rate yourself,
     /// and the rater link.
     /// </summary>
     public class RaterTests
     {
-        // ---- job 14: add a rater, import a contact ----
+        // ---- add a rater, import a contact ----
 
         [Fact]
         public void AddedAndImportedRatersAreInvitedAndCountedByTheRound()
@@ -41,7 +41,7 @@ namespace DrameMex.Tests
             Assert.Equal(new[] { "carl@example.com", "dana@example.com" }, session.Store.Outbox.Select(m => m.To));
         }
 
-        // ---- job 15: manage raters, update one ----
+        // ---- manage raters, update one ----
 
         [Fact]
         public void ManageRatersGroupsByTypeAndUpdatesTheTappedRater()
@@ -82,7 +82,7 @@ namespace DrameMex.Tests
             Assert.Equal(("Susan", ""), (sue.FirstName, sue.LastName));
         }
 
-        // ---- job 16: rate yourself ----
+        // ---- rate yourself ----
 
         [Fact]
         public void RateYourselfStepsThroughEveryStatementAndPostsTheAnswers()
@@ -102,7 +102,7 @@ namespace DrameMex.Tests
                 session.Store.Answers.Where(a => a.RaterID == self.RaterID).Select(a => (a.StatementID, a.StatementOptionID, a.OpenTextAnswer)));
         }
 
-        // ---- job 17: the rater link ----
+        // ---- the rater link ----
 
         [Fact]
         public void RaterLinkWhileRunningRatesTheRoundThanksAndReturnsToLogin()
